@@ -1,0 +1,6 @@
+namespace RatMaze
+{
+    public class Resource : global::_Microsoft.Android.Resource.Designer.ResourceConstant
+    {
+    }
+}
