@@ -1,6 +1,7 @@
 using Microsoft.Maui.Graphics;
 using Plugin.Maui.Audio;
 using RatMaze.Engine;
+using RatMaze.Renderer;
 using SkiaSharp;
 using SkiaSharp.Views.Maui;
 
@@ -41,7 +42,7 @@ public partial class MainPage : ContentPage
             new BrickSurface(),
             new StoneSurface(),
             new AquariumFloorSurface(),
-            new StarCeilingSurface());
+            new AsbestosCeilingSurface());
 
         // The caster must be sized to the same 320×200 that the paint handler uses as its source
         // rectangle, or the upscale would crop or pad the scene.

@@ -21,7 +21,7 @@ namespace RatMaze.Engine
             Pufferfish, Lobster, MantaRay, Eel
         }
 
-        public (Byte r, Byte g, Byte b) GetColorWorld(Double wx, Double wy)
+        public (Byte R, Byte G, Byte B) GetColorWorld(Double wx, Double wy)
         {
             const Double tileSize = 1.04;
             const Double reach    = 0.45;
@@ -103,7 +103,7 @@ namespace RatMaze.Engine
             return ((Byte)22, (Byte)46, (Byte)147);
         }
 
-        public (Byte r, Byte g, Byte b) GetColor(Double u, Double v) => GetColorWorld(u, v);
+        public (Byte R, Byte G, Byte B) GetColor(Double u, Double v) => GetColorWorld(u, v);
 
         // --- Per-creature rasterism in local (ldx, ldy) coords centered on the creature ---
 

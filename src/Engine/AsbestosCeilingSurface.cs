@@ -17,7 +17,7 @@ public class AsbestosCeilingSurface : ISurface
     private const int TilesV = 4;
     private const double GridLine = 0.04;  // wider grid lines
 
-    public (byte r, byte g, byte b) GetColor(double u, double v)
+    public (byte R, byte G, byte B) GetColor(double u, double v)
     {
         // Wraps u and v into [0,1) so that texture coordinates repeating past 1, or negative ones,
         // tile the same pattern.

@@ -28,10 +28,10 @@ public class RatSprite
 
         // The edge-cell checks skip the outer walls; the in-bounds check below keeps rats in the
         // grid.
-        if (_dx > 0.1 && cx < mazeW - 1 && maze[cx, cy].WallEast) blocked = true;
-        if (_dx < -0.1 && cx > 0 && maze[cx, cy].WallWest) blocked = true;
-        if (_dy > 0.1 && cy < mazeH - 1 && maze[cx, cy].WallSouth) blocked = true;
-        if (_dy < -0.1 && cy > 0 && maze[cx, cy].WallNorth) blocked = true;
+        if (_dx > 0 && cx < mazeW - 1 && maze[cx, cy].WallEast) blocked = true;
+        if (_dx < 0 && cx > 0 && maze[cx, cy].WallWest) blocked = true;
+        if (_dy > 0 && cy < mazeH - 1 && maze[cx, cy].WallSouth) blocked = true;
+        if (_dy < 0 && cy > 0 && maze[cx, cy].WallNorth) blocked = true;
 
         if (!blocked)
         {
