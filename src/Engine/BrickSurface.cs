@@ -31,7 +31,7 @@ public class BrickSurface : ISurface
 
         // Odd rows shift by half a brick to give the running-bond pattern.
         var offset = (rowIdx % 2 == 0) ? 0.0 : 0.5;
-        var colF = (u + offset) * BrickCols;
+        var colF = u * BrickCols + offset;
         var colIdx = (int)colF;
         var colLocal = colF - colIdx;
 

@@ -94,4 +94,15 @@ public class RayCasterTests
         rock.Active = false;
         Assert.Equal(empty, Render(maze, false, rock).Bytes);
     }
+
+    [Fact]
+    public void OddBrickRowsAreShiftedByHalfABrick()
+    {
+        // Half a brick in from the wall's edge: the middle of a brick in row 0, a joint in row 1.
+        const double u = 1.0 / 12;
+        var brick = _brick.GetColor(u, 0.5 / 8);
+        var joint = _brick.GetColor(u, 1.5 / 8);
+        Assert.True(brick.R - brick.B > 60, $"{brick} is not brick red");
+        Assert.True(Math.Abs(joint.R - joint.B) < 30, $"{joint} is not mortar grey");
+    }
 }
