@@ -76,13 +76,13 @@ public class RayCaster
         double wallTop = half - lineHeight / 2;
         for (int y = 0; y < _h; y++)
         {
-            double py = y + 0.5;
+            double py = y + 0.5, fromHorizon = Math.Abs(py - half);
             (byte R, byte G, byte B) c;
-            if (py - half > lineHeight / 2 || half - py > lineHeight / 2)
+            if (fromHorizon > lineHeight / 2)
             {
                 // A row below the horizon meets the floor at half a cell below the eye, one above
                 // meets the ceiling half a cell above it.
-                double rowDist = half / Math.Abs(py - half);
+                double rowDist = half / fromHorizon;
                 double wx = p.PosX + rayX * rowDist, wy = p.PosY + rayY * rowDist;
                 c = py > half ? _floor.GetColorWorld(wx, wy) : _ceiling.GetColorWorld(wx, wy);
             }

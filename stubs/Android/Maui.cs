@@ -45,7 +45,7 @@ namespace Android.OS
             while (true)
             {
                 while (TryDequeue(out var action)) action();
-                var next = _timers.Where(t => t.IsRunning).MinBy(t => t.Due);
+                var next = _timers.MinBy(t => t.Due);   // a timer is listed only while it runs
                 var now = DateTime.UtcNow;
                 if (next == null || next.Due > end)
                 {

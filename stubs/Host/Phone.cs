@@ -29,9 +29,10 @@ public sealed class Phone
     {
         var app = typeof(MauiProgram).Assembly;
         var appClass = app.GetTypes().Single(t => t.IsDefined(typeof(ApplicationAttribute)));
-        var activityClass = app.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-        if (activityClass.GetCustomAttribute<ActivityAttribute>()!.ScreenOrientation == ScreenOrientation.Landscape
-            && height > width)
+        var (activityClass, activity) = app.GetTypes()
+            .Select(t => (Type: t, Attribute: t.GetCustomAttribute<ActivityAttribute>()))
+            .Single(a => a.Attribute?.MainLauncher == true);
+        if (activity!.ScreenOrientation == ScreenOrientation.Landscape && height > width)
             (width, height) = (height, width);
 
         _firstPlayer = _audio.Players.Count;
