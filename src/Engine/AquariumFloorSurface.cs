@@ -147,8 +147,8 @@ namespace RatMaze.Engine
             var nx = dx / rx;
             var ny = dy / ry;
 
-            // Tail fin shape: thin point-up triangle to the left.
-            if (nx < -1.0 && nx > -1.7 && Math.Abs(ny) < 0.8 * (1.0 + nx))
+            // Tail fin shape: thin triangle to the left, widening away from the body.
+            if (nx < -1.0 && nx > -1.7 && Math.Abs(ny) < 0.8 * (-1.0 - nx))
                 return (220, 85, 15); // tail fin
 
             if (nx * nx + ny * ny > 1.0) return (-1, -1, -1);
@@ -183,7 +183,7 @@ namespace RatMaze.Engine
             var ny  = dy / ry;
 
             // Tail fin
-            if (nx < -1.0 && nx > -1.5 && Math.Abs(ny) < 0.6 * (1.0 + nx))
+            if (nx < -1.0 && nx > -1.5 && Math.Abs(ny) < 0.6 * (-1.0 - nx))
                 return (20, 100, 210);
 
             if (nx * nx + ny * ny > 1.0) return (-1, -1, -1);

@@ -37,7 +37,7 @@ public class RatSprite
         {
             // A move that would leave the grid is dropped, leaving the rat still until its timer
             // picks a new direction.
-            if ((int)newX >= 0 && (int)newX < mazeW && (int)newY >= 0 && (int)newY < mazeH)
+            if (newX >= 0 && (int)newX < mazeW && newY >= 0 && (int)newY < mazeH)
             {
                 PosX = newX;
                 PosY = newY;

@@ -105,4 +105,15 @@ public class RayCasterTests
         Assert.True(brick.R - brick.B > 60, $"{brick} is not brick red");
         Assert.True(Math.Abs(joint.R - joint.B) < 30, $"{joint} is not mortar grey");
     }
+
+    [Fact]
+    public void FishOnTheAquariumFloorHaveTheirTailFins()
+    {
+        var seen = new HashSet<(byte, byte, byte)>();
+        for (double x = 0; x < 12; x += 0.02)
+        for (double y = 0; y < 12; y += 0.02)
+            seen.Add(_floor.GetColorWorld(x, y));
+        Assert.Contains(((byte)220, (byte)85, (byte)15), seen);    // clownfish
+        Assert.Contains(((byte)20, (byte)100, (byte)210), seen);   // tropical fish
+    }
 }
